@@ -49,6 +49,7 @@ namespace ModelController
         public Controller()
         {
             _selectedTypes = new List<ModelType>();
+            _modelTypes = new Dictionary<uint, ModelType>();
         }
 
         public uint CreateHandle(string sType)
