@@ -63,6 +63,9 @@ namespace ModelController
 
         public bool InsertChild(ModelType item, uint hParent, uint hAfter = 0, bool bAddUndoRedo = true)
         {
+            if (this.ModelInserting != null)
+                ModelInserting(item, this);
+
             bool bFlag = OnInsertChild(item, hParent, hAfter);
             item.ParentHandle = hParent;
             item.AfterHandle = hAfter;
@@ -156,6 +159,8 @@ namespace ModelController
             bool bFlag = OnNewDocument(name);
             if (!string.IsNullOrEmpty(path))
                 bFlag = AfterDocumentOpened(path);
+            if (bFlag && this.ModelLoaded != null)
+                ModelLoaded(this);
             return bFlag;
         }
 
@@ -168,6 +173,8 @@ namespace ModelController
         {
             bool bFlag = OnOpenDocument(name);
             bFlag = AfterDocumentOpened(name);
+            if (bFlag && this.ModelLoaded != null)
+                ModelLoaded(this);
             
             return bFlag;
         }
