@@ -41,7 +41,7 @@ namespace ModelController
 
         protected override EAction End(uint handle)
         {
-            _currParentHandle = handle;
+            _currParentHandle = _controller.GetParent(handle);
             return EAction.EActionContinue;
         }
     }
