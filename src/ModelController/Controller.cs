@@ -157,7 +157,7 @@ namespace ModelController
         public bool NewDocument(string name, string path="")
         {
             bool bFlag = OnNewDocument(name);
-            if (!string.IsNullOrEmpty(path))
+            if (bFlag && !string.IsNullOrEmpty(path))
                 bFlag = AfterDocumentOpened(path);
             if (bFlag && this.ModelLoaded != null)
                 ModelLoaded(this);
@@ -172,7 +172,7 @@ namespace ModelController
         public bool OpenDocument(string name)
         {
             bool bFlag = OnOpenDocument(name);
-            bFlag = AfterDocumentOpened(name);
+            bFlag = bFlag && AfterDocumentOpened(name);
             if (bFlag && this.ModelLoaded != null)
                 ModelLoaded(this);
             
