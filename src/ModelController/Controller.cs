@@ -54,11 +54,7 @@ namespace ModelController
 
         public uint CreateHandle(string sType)
         {
-            uint handle = 0xFFFF0000u;
-
-            handle = OnCreateHandle(sType);
-
-            return handle;
+            return OnCreateHandle(sType);
         }
 
         public bool InsertChild(ModelType item, uint hParent, uint hAfter = 0, bool bAddUndoRedo = true)
@@ -115,10 +111,7 @@ namespace ModelController
 
         public ModelType GetParentType(uint handle)
         {
-            uint hPatent = this.GetParent(handle);
-            ModelType item = GetType(hPatent);
-          
-            return item;
+            return GetType(this.GetParent(handle));
         }
 
         public void ClearTypes()
@@ -186,10 +179,7 @@ namespace ModelController
         /// <returns>true/false 成功是否</returns>
         public bool SaveDocument(string name)
         {
-            bool bFlag = OnSaveDocument(name);
-
-
-            return bFlag;
+            return OnSaveDocument(name);
         }
 
 
