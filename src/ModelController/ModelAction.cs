@@ -23,9 +23,7 @@ namespace ModelController
 
         public EAction Apply(uint handle)
         {
-            EAction act = EAction.EActionContinue;
-
-            act = Begin(handle);
+            EAction act = Begin(handle);
 
             if (act == EAction.EActionContinue)
             {

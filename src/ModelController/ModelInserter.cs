@@ -22,11 +22,7 @@ namespace ModelController
 
             if (_controller != null)
             {
-               
-                var hParent = _currParentHandle;
-                var hAfter = _afterHandle;
-
-                act = OnBegin(handle, hParent, hAfter);
+                act = OnBegin(handle, _currParentHandle, _afterHandle);
 
                 if (act == EAction.EActionContinue)
                 {
